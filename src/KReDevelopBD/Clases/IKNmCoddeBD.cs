@@ -1,0 +1,27 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace KNmCoddeBD
+{
+    [ComVisible(true), Guid("97E74102-1E95-459B-897E-DC97C2DE270B")]
+    public interface IKNmCodde
+    {
+        void Set_Appserver(string valueA, string valueB);
+
+        int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
+
+        int Generic(object pDataIN, out object pDataOUT);
+
+        DateTime BuscarFechaServidor();
+
+        void ActualizarSalidas(string pStCodProg);
+
+        void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT);
+
+        int GenerarRMT(object pDataIN);
+
+        void AsignaEmpresa(object pDataIN);
+
+        int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError);
+    }
+}
