@@ -2,7 +2,6 @@
 // y llama sus miembros. Lee un comando por linea: el nombre del miembro y sus argumentos.
 using System;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Text;
 using KNmCoddeBD;
 

@@ -1,6 +1,5 @@
 // ServiceWrapper<T>: abre el canal WCF de cliente del contrato T hacia el servicio valueB
 // publicado bajo la direccion base valueA del servidor de aplicaciones de Kactus.
-using System;
 using System.ServiceModel;
 
 namespace KactusDiscovery

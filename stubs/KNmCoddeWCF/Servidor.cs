@@ -41,6 +41,11 @@ namespace KNmCoddeWCF
             return valor.ToString();
         }
 
+        private static string Elemento(object[] datos, int indice)
+        {
+            return datos != null && datos.Length > indice ? datos[indice] as string : null;
+        }
+
         private void Registrar(string operacion, params object[] argumentos)
         {
             Console.WriteLine(operacion + "(" + string.Join(", ", argumentos.Select(Texto)) + ")");
@@ -51,8 +56,8 @@ namespace KNmCoddeWCF
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Registrar("ProgramLogin", (object)pDataIN);
-            string usuario = pDataIN != null && pDataIN.Length > 0 ? pDataIN[0] as string : null;
-            string clave = pDataIN != null && pDataIN.Length > 1 ? pDataIN[1] as string : null;
+            string usuario = Elemento(pDataIN, 0);
+            string clave = Elemento(pDataIN, 1);
             if (string.IsNullOrEmpty(usuario) || string.IsNullOrEmpty(clave))
             {
                 pDataOUT = new object[0];
@@ -105,7 +110,7 @@ namespace KNmCoddeWCF
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Registrar("EjecutarSQL", (object)pDataIN);
-            string sentencia = pDataIN != null && pDataIN.Length > 0 ? pDataIN[0] as string : null;
+            string sentencia = Elemento(pDataIN, 0);
             if (string.IsNullOrEmpty(sentencia))
             {
                 pDataOUT = new object[0];
