@@ -6,7 +6,7 @@ namespace KNmCoddeBD
     [ComVisible(true), Guid("97E74102-1E95-459B-897E-DC97C2DE270B")]
     public interface IKNmCodde
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string direccion, string servicio);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 

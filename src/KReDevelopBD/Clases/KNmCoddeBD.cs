@@ -14,8 +14,8 @@ namespace KNmCoddeBD
         private object g_data_in; 
         private object g_data_out; 
         private string g_Txterror; 
-        private string g_valueA; 
-        private string g_valueB;
+        private string g_direccion; 
+        private string g_servicio;
 
         public KNmCodde()
         {
@@ -23,7 +23,7 @@ namespace KNmCoddeBD
         }
         private void InicializaServer()
         {
-            Set_Appserver(this.g_valueA, this.g_valueB); 
+            Set_Appserver(this.g_direccion, this.g_servicio); 
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) throw new COMException(g_Txterror); 
         }
         #region IAppServer Members
@@ -231,11 +231,11 @@ namespace KNmCoddeBD
         #endregion
 
         #region IDisposable Members
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string direccion, string servicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new global::KactusDiscovery.ServiceWrapper<KNmCoddeBD.ServiceReference.IKNmCoddeWCF>(valueA, valueB).Channel;
+            g_direccion = direccion;
+            g_servicio = servicio;
+            com = new global::KactusDiscovery.ServiceWrapper<KNmCoddeBD.ServiceReference.IKNmCoddeWCF>(direccion, servicio).Channel;
 
         }
         private void OnChannelFaulted(object sender, EventArgs e)
