@@ -7,10 +7,10 @@ namespace KNmCoddeBD
 {
     [Guid("CC19493A-5BE8-4D49-9544-419EAFF51D04"), ProgId("KNmCoddeBD.KNmCodde")]
     [ComVisible(true), ClassInterface(ClassInterfaceType.AutoDual)]
-    public class KNmCodde : KNmCoddeBD.IKNmCodde, IAppServer, IDisposable
+    public class KNmCodde : IKNmCodde, IAppServer, IDisposable
     {
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
-        private KNmCoddeBD.ServiceReference.IKNmCoddeWCF com; 
+        private ServiceReference.IKNmCoddeWCF com; 
         private object g_data_in; 
         private object g_data_out; 
         private string g_Txterror; 
@@ -235,7 +235,7 @@ namespace KNmCoddeBD
         {
             g_direccion = direccion;
             g_servicio = servicio;
-            com = new global::KactusDiscovery.ServiceWrapper<KNmCoddeBD.ServiceReference.IKNmCoddeWCF>(direccion, servicio).Channel;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmCoddeWCF>(direccion, servicio).Channel;
 
         }
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -262,9 +262,8 @@ namespace KNmCoddeBD
             try
             {
                 g_data_in = p_data_in; 
-                object[] ParamsUSE = (object[])p_data_in;
                 object[] p_data_out2;
-                int intResult = com.ProgramLogin(ParamsUSE, out p_data_out2, out p_txtError);
+                int intResult = com.ProgramLogin((object[])p_data_in, out p_data_out2, out p_txtError);
                 p_data_out = p_data_out2;
                 return intResult;
             }
@@ -326,8 +325,7 @@ namespace KNmCoddeBD
         {
             try
             {
-                DateTime Fecha = com.BuscarFechaServidor();
-                return Fecha;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -375,9 +373,8 @@ namespace KNmCoddeBD
         {
             try
             {
-                object[] pArrProgr = (object[])pArrPrograma;
                 object[] pDataOUT2;
-                com.BuscarPathProgramaArreglo(pArrProgr, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
                 pDataOUT = pDataOUT2;
             }
             catch (FaultException ex)
@@ -402,9 +399,7 @@ namespace KNmCoddeBD
         {
             try
             {
-                object[] Parametros = (object[])pDataIN;
-                int intResult = com.GenerarRMT(Parametros);
-                return intResult;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -428,8 +423,7 @@ namespace KNmCoddeBD
         {
             try
             {
-                object[] Parametros = (object[])pDataIN;
-                com.AsignaEmpresa(Parametros);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -451,13 +445,11 @@ namespace KNmCoddeBD
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] Parametros;
             object[] pDataOUT2;
             int intResult;
             try
             {
-                Parametros = (object[])pDataIN;
-                intResult = com.EjecutarSQL(Parametros, out pDataOUT2, out pStError);
+                intResult = com.EjecutarSQL((object[])pDataIN, out pDataOUT2, out pStError);
                 pDataOUT = pDataOUT2;
                 return intResult;
             }
@@ -468,16 +460,14 @@ namespace KNmCoddeBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                Parametros = (object[])pDataIN;
-                intResult = com.EjecutarSQL(Parametros, out pDataOUT2, out pStError);
+                intResult = com.EjecutarSQL((object[])pDataIN, out pDataOUT2, out pStError);
                 pDataOUT = pDataOUT2;
                 return intResult;
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                Parametros = (object[])pDataIN;
-                intResult = com.EjecutarSQL(Parametros, out pDataOUT2, out pStError);
+                intResult = com.EjecutarSQL((object[])pDataIN, out pDataOUT2, out pStError);
                 pDataOUT = pDataOUT2;
                 return intResult;
             }
